@@ -1,0 +1,12 @@
+/*
+ * Sign status values Open, Closed and Timer, stored as 0, 1 and 2.
+ */
+namespace QualaZo.Plugins.DorteVio.Common.Business
+{
+    public enum PanelStatus
+    {
+        Open = 0,
+        Closed = 1,
+        Timer = 2,
+    }
+}
