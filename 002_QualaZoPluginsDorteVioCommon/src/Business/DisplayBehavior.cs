@@ -6,6 +6,6 @@ namespace QualaZo.Plugins.DorteVio.Common.Business
     public enum DisplayBehavior
     {
         SpacesAvailable = 0,
-        Occupancy = 1,
+        OccupiedSpaces = 1,
     }
 }

@@ -1,5 +1,5 @@
 /*
- * Sign status values Open, Closed and Timer, stored as 0, 1 and 2.
+ * Sign status values Open, Closed and CustomTimer, stored as 0, 1 and 2.
  */
 namespace QualaZo.Plugins.DorteVio.Common.Business
 {
@@ -7,6 +7,6 @@ namespace QualaZo.Plugins.DorteVio.Common.Business
     {
         Open = 0,
         Closed = 1,
-        Timer = 2,
+        CustomTimer = 2,
     }
 }
