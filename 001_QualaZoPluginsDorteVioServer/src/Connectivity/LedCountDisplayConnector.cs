@@ -83,8 +83,8 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
             byte[] BuildMessage()
             {
                 var fullCompareValue = panelConfig.FullThresholdUnit == FullThresholdUnit.Percentage
-                    ? parkingZoneInfo.OccupancyPercentage * parkingZoneInfo.Capacity
-                    : parkingZoneInfo.OccupancyPercentage * 100;
+                    ? parkingZoneInfo.OccupancyPercentage * 100
+                    : parkingZoneInfo.OccupancyPercentage * parkingZoneInfo.Capacity;
 
                 // At or above the panel's FullThreshold the frame carries the full command and no
                 // number.
