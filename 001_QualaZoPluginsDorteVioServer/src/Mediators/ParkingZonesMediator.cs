@@ -93,26 +93,28 @@ namespace QualaZo.Plugins.DorteVio.Server.Mediators
                     continue;
                 }
 
-                // Only the first panel config for a zone is updated here, whereas InitPakingZones
-                // sends to every config that names the zone.
-                var config = pluginConfig.PanelConfigs.FirstOrDefault(panelConfig => panelConfig.ParkingZoneId == zoneId);
-                if (config == null)
+                // Every panel config naming the zone is updated, as in InitPakingZones.
+                var configs = pluginConfig.PanelConfigs.Where(panelConfig => panelConfig.ParkingZoneId == zoneId).ToList();
+                if (configs.Count == 0)
                 {
                     m_logger.TraceDebug($"Parking {zone.Name} has no config.");
 
                     continue;
                 }
 
-                if (VerifyPanelStatusOpen(config))
+                foreach (var config in configs)
                 {
-                    var parkingZoneInfo = m_parkingZoneConverter.From(zone);
-                    m_panelConnector.SendParkingZoneInfo(parkingZoneInfo, config);
-                }
-                else
-                {
-                    // No message is sent while closed, so the display keeps the closed text sent
-                    // earlier by startup, the config mediator or the closing job.
-                    m_logger.TraceDebug($"Parking {zone.Name} is closed at the moment.");
+                    if (VerifyPanelStatusOpen(config))
+                    {
+                        var parkingZoneInfo = m_parkingZoneConverter.From(zone);
+                        m_panelConnector.SendParkingZoneInfo(parkingZoneInfo, config);
+                    }
+                    else
+                    {
+                        // No message is sent while closed, so the display keeps the closed text sent
+                        // earlier by startup, the config mediator or the closing job.
+                        m_logger.TraceDebug($"Parking {zone.Name} is closed at the moment.");
+                    }
                 }
             }
         }
