@@ -128,9 +128,9 @@ namespace QualaZo.Plugins.DorteVio.Common.Services
                     .FromAsync(entityConfigurationQuery.BeginQuery, entityConfigurationQuery.EndQuery, null)
                     .ConfigureAwait(false);
 
-                // The loop ends once a page returns no more rows than PageSize. For example, 1000
-                // or fewer rows on page 1 stop it after a single query.
-                if (queryCompletedEventArgs.Data.Rows.Count <= entityConfigurationQuery.PageSize)
+                // The loop goes on while pages are full and ends at the first page with fewer rows
+                // than PageSize. For example, 2500 rows take pages 1, 2 and 3.
+                if (queryCompletedEventArgs.Data.Rows.Count < entityConfigurationQuery.PageSize)
                 {
                     break;
                 }
