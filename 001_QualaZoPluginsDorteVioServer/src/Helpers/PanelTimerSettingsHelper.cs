@@ -32,9 +32,10 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
 
             System.DateTime endTime;
 
-            // A ToHours below FromHours is read as a window that runs past midnight. For example,
-            // 22:00 to 06:00 ends at 06:00 the next day.
-            if (todayTimerSettings.ToHours < todayTimerSettings.FromHours)
+            // An end before the start, by hours then minutes, is read as a window that runs past
+            // midnight. For example, 22:00 to 06:00 ends at 06:00 the next day.
+            if (todayTimerSettings.ToHours < todayTimerSettings.FromHours ||
+                (todayTimerSettings.ToHours == todayTimerSettings.FromHours && todayTimerSettings.ToMinutes < todayTimerSettings.FromMinutes))
             {
                 var tomorrowLocalDateTimeNow = localDateTimeNow.AddDays(1);
                 endTime = new System.DateTime(

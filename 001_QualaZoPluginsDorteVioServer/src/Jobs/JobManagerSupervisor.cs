@@ -2,8 +2,8 @@
  * Rebuilds the FluentScheduler job set from the plugin config. This happens once at startup and
  * again on every config update. Each rebuild first removes all jobs. Then, for each CustomTimer
  * panel, every active timer setting gets a weekly closing job at its start time and a weekly
- * opening job at its end time. A window whose end hour is earlier than its start hour runs
- * overnight, so its opening job moves to the next day. Each job keeps the PanelConfig instance it
+ * opening job at its end time. A window whose end is earlier than its start runs overnight, so its
+ * opening job moves to the next day. Each job keeps the PanelConfig instance it
  * was built with until the next rebuild.
  */
 using QualaZo.Plugins.DorteVio.Common.Business;
@@ -58,10 +58,11 @@ namespace QualaZo.Plugins.DorteVio.Server.Jobs
                 }
 
                 DayOfWeek toDayOfWeek;
-                // Only the hours are compared. A Friday window from 22:00 to 06:00 has 6 < 22, so
-                // its opening job runs Saturday at 06:00. A window from 10:30 to 10:15 has equal
-                // hours, so its opening job stays on the same day.
-                if (panelTimerSetting.ToHours < panelTimerSetting.FromHours)
+                // The end is compared with the start by hours, then minutes. A Friday window from
+                // 22:00 to 06:00 ends before it starts, so its opening job runs Saturday at 06:00,
+                // and so does a window from 10:30 to 10:15 on the next day at 10:15.
+                if (panelTimerSetting.ToHours < panelTimerSetting.FromHours ||
+                    (panelTimerSetting.ToHours == panelTimerSetting.FromHours && panelTimerSetting.ToMinutes < panelTimerSetting.FromMinutes))
                 {
                     // Saturday is the last value of DayOfWeek, so adding one would go past Sunday;
                     // the wrap is set explicitly.
