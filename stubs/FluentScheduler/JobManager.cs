@@ -6,10 +6,13 @@
  * escaping.
  */
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Threading.Tasks;
 using Quartz;
 using Quartz.Impl;
+using Quartz.Impl.Matchers;
 
 namespace FluentScheduler
 {
@@ -28,6 +31,8 @@ namespace FluentScheduler
         internal DayOfWeek Day { get; private set; }
         internal int Hours { get; private set; }
         internal int Minutes { get; private set; }
+
+        public DateTime NextRun { get; internal set; }
 
         // Every schedule is weekly, so the interval and the unit only carry the chain on.
         public Schedule ToRunEvery(int interval) => this;
@@ -53,6 +58,13 @@ namespace FluentScheduler
         private static IScheduler s_scheduler;
 
         public static event Action<JobExceptionInfo> JobException;
+
+        /// <summary>Host side: the next run, in local time, of every scheduled job.</summary>
+        public static IEnumerable<Schedule> AllSchedules =>
+            s_scheduler.GetTriggerKeys(GroupMatcher<TriggerKey>.AnyGroup()).GetAwaiter().GetResult()
+                .Select(key => s_scheduler.GetTrigger(key).GetAwaiter().GetResult().GetNextFireTimeUtc())
+                .Select(nextRun => new Schedule { NextRun = nextRun.Value.LocalDateTime })
+                .ToList();
 
         public static void Initialize()
         {
