@@ -23,7 +23,7 @@ public sealed class PluginTests : IDisposable
     {
         Console.SetOut(TextWriter.Synchronized(m_log));
         StoreZone(150);
-        // Timer windows are built from the current minute, which must not change before the start.
+        // Timer windows are built from the current minute, which must not change before they are used.
         if (DateTime.Now.Second > 55) Thread.Sleep(6000);
     }
 
@@ -73,14 +73,13 @@ public sealed class PluginTests : IDisposable
     [Fact]
     public void TimerJobs_CloseAndOpenAtTheWindowEdges_AFailingJobIsLogged_AndStopEndsTheScheduler()
     {
-        using var panels = new LedPanels(26);
-        Start(Panel(26, 1, ZoneId, CustomTimer, Week(1, 2)), Panel(26, 2, ZoneId, CustomTimer, Week(0, 1)),
+        using var panels = new LedPanels(26, 28);
+        Start(Panel(26, 1, ZoneId, CustomTimer, Week(1, 2)), Panel(28, 2, ZoneId, CustomTimer, Week(0, 1)),
             Panel(26, 300, MissingZoneId, CustomTimer, Week(1, 2)));
-        Assert.Equal(new[] { "COM26 address 1: \"  50\"", "COM26 address 2: CLOSED" }, panels.Take(2));
+        Assert.Equal(new[] { "COM26 address 1: \"  50\"", "COM28 address 2: CLOSED" }, panels.Take(2));
 
-        Assert.Equal(new[] { "COM26 address 1: CLOSED", "COM26 address 2: OPEN" }, panels.Take(2, seconds: 70));
-        Thread.Sleep(500);
-        Assert.Contains("[Error] An error occurred in one of the cleanup jobs: ", m_log.ToString());
+        Assert.Equal(new[] { "COM26 address 1: CLOSED", "COM28 address 2: OPEN" }, panels.Take(2, seconds: 70));
+        Assert.True(SpinWait.SpinUntil(() => m_log.ToString().Contains("[Error] An error occurred in one of the cleanup jobs: "), 5000));
 
         m_plugin!.Dispose();
         Assert.ThrowsAny<Exception>(() => JobManager.AllSchedules);

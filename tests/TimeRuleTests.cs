@@ -12,6 +12,7 @@ public sealed class TimeRuleTests
     [InlineData(0, 1, false, false)]
     public void CustomTimer_IsActiveInsideAnActiveWindow_OvernightOnesIncluded(int fromMinutes, int toMinutes, bool isActive, bool expected)
     {
+        if (DateTime.Now.Second > 55) Thread.Sleep(6000);
         var week = PluginTests.Week(fromMinutes, toMinutes);
         foreach (var window in week) window.IsActive = isActive;
 
@@ -23,7 +24,7 @@ public sealed class TimeRuleTests
     [InlineData("2026-12-18 10:15:31", true)]
     [InlineData("2026-12-18 10:14:59", false)]
     [InlineData("2026-12-19 00:00:00", true)]
-    public void IsTimeSuperiorTo_10h15m30s(string time, bool expected)
+    public void IsTimeSuperiorTo_IsTrueOnlyPastTheBaseTime(string time, bool expected)
     {
         Assert.Equal(expected, DateTime.Parse(time).IsTimeSuperiorTo(new DateTime(2026, 12, 18, 10, 15, 30)));
     }
