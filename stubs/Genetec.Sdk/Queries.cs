@@ -3,6 +3,7 @@
  * background task from what the stand-in engine holds, through the BeginQuery/EndQuery pair.
  */
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
@@ -76,7 +77,7 @@ namespace Genetec.Sdk.Queries
         {
         }
 
-        public System.Collections.Generic.IList<EntityType> EntityTypeFilter { get; } = new System.Collections.Generic.List<EntityType>();
+        public IList<EntityType> EntityTypeFilter { get; } = new List<EntityType>();
 
         public bool DownloadAllRelatedData { get; set; }
 

@@ -3,8 +3,8 @@
  * again on every config update. Each rebuild first removes all jobs. Then, for each CustomTimer
  * panel, every active timer setting gets a weekly closing job at its start time and a weekly
  * opening job at its end time. A window whose end is earlier than its start runs overnight, so its
- * opening job moves to the next day. Each job keeps the PanelConfig instance it
- * was built with until the next rebuild.
+ * opening job moves to the next day. Each job keeps the PanelConfig instance it was built with
+ * until the next rebuild.
  */
 using QualaZo.Plugins.DorteVio.Common.Business;
 using QualaZo.Plugins.DorteVio.Common.Core;
