@@ -9,6 +9,7 @@ public sealed class TimeRuleTests
     [InlineData(0, 1, true, true)]
     [InlineData(1, 2, true, false)]
     [InlineData(0, -1, true, true)]
+    [InlineData(2, 1, true, true)]
     [InlineData(0, 1, false, false)]
     public void CustomTimer_IsActiveInsideAnActiveWindow_OvernightOnesIncluded(int fromMinutes, int toMinutes, bool isActive, bool expected)
     {

@@ -1,7 +1,8 @@
 /*
- * Decides whether today's weekly open/closed timer window contains the current local time, using
- * the PanelTimerSettings entry whose DayOfWeek matches today. The start is today at
- * FromHours:FromMinutes, and the end is either today or tomorrow at ToHours:ToMinutes.
+ * Decides whether a weekly open/closed timer window contains the current local time: yesterday's
+ * entry when its window runs past midnight into today, or the PanelTimerSettings entry whose
+ * DayOfWeek matches today. Today's start is today at FromHours:FromMinutes, and its end is either
+ * today or tomorrow at ToHours:ToMinutes.
  */
 using System.Linq;
 using QualaZo.Plugins.DorteVio.Common.Business;
@@ -16,6 +17,18 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
             // First throws InvalidOperationException when no entry matches today's DayOfWeek, so
             // every panel needs a setting for each day it is asked about.
             var todayTimerSettings = panelConfig.PanelTimerSettings.First(settings => settings.DayOfWeek == localDateTimeNow.DayOfWeek);
+
+            // Yesterday's window that runs past midnight stays active until its end today. For
+            // example, Friday 22:00 to 06:00 is still active on Saturday at 02:00.
+            var yesterdayTimerSettings = panelConfig.PanelTimerSettings.FirstOrDefault(settings => settings.DayOfWeek == localDateTimeNow.AddDays(-1).DayOfWeek);
+            if (yesterdayTimerSettings != null && yesterdayTimerSettings.IsActive &&
+                (yesterdayTimerSettings.ToHours < yesterdayTimerSettings.FromHours ||
+                 (yesterdayTimerSettings.ToHours == yesterdayTimerSettings.FromHours && yesterdayTimerSettings.ToMinutes < yesterdayTimerSettings.FromMinutes)) &&
+                new System.DateTime(localDateTimeNow.Year, localDateTimeNow.Month, localDateTimeNow.Day,
+                    (int)yesterdayTimerSettings.ToHours, (int)yesterdayTimerSettings.ToMinutes, 0).IsTimeSuperiorTo(localDateTimeNow))
+            {
+                return true;
+            }
 
             if (!todayTimerSettings.IsActive)
             {
