@@ -25,6 +25,8 @@ public sealed class TimeRuleTests
     [InlineData("2026-12-18 10:15:31", true)]
     [InlineData("2026-12-18 10:14:59", false)]
     [InlineData("2026-12-19 00:00:00", true)]
+    [InlineData("2026-11-20 10:15:30", false)]
+    [InlineData("2027-01-18 09:00:00", true)]
     public void IsTimeSuperiorTo_IsTrueOnlyPastTheBaseTime(string time, bool expected)
     {
         Assert.Equal(expected, DateTime.Parse(time).IsTimeSuperiorTo(new DateTime(2026, 12, 18, 10, 15, 30)));

@@ -1,6 +1,6 @@
 /*
- * Compares two DateTime values field by field on month, day, hour, minute and second, ignoring the
- * year. It reports whether timeToCompare comes after baseTime under those checks.
+ * Compares two DateTime values on their date, then hour, minute and second, ignoring fractions of
+ * a second. It reports whether timeToCompare comes after baseTime under those checks.
  */
 using System;
 using QualaZo.Plugins.DorteVio.Common.Business;
@@ -16,24 +16,24 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
         /// </summary>
         public static bool IsTimeSuperiorTo(this DateTime timeToCompare, DateTime baseTime)
         {
-            if (baseTime.Month >= timeToCompare.Month && baseTime.Day > timeToCompare.Day)
+            if (baseTime.Date > timeToCompare.Date)
             {
                 return false;
             }
 
-            if (baseTime.Day == timeToCompare.Day && baseTime.Hour > timeToCompare.Hour)
+            if (baseTime.Date == timeToCompare.Date && baseTime.Hour > timeToCompare.Hour)
             {
                 return false;
             }
 
-            if (baseTime.Day == timeToCompare.Day && baseTime.Hour == timeToCompare.Hour && baseTime.Minute > timeToCompare.Minute)
+            if (baseTime.Date == timeToCompare.Date && baseTime.Hour == timeToCompare.Hour && baseTime.Minute > timeToCompare.Minute)
             {
                 return false;
             }
 
             // On the same day, hour and minute, equal seconds also return false, so 10:15:30
             // against itself is not later, while 10:15:45 against 10:15:30 returns true.
-            return !(baseTime.Day == timeToCompare.Day && baseTime.Hour == timeToCompare.Hour && baseTime.Minute == timeToCompare.Minute &&
+            return !(baseTime.Date == timeToCompare.Date && baseTime.Hour == timeToCompare.Hour && baseTime.Minute == timeToCompare.Minute &&
                    baseTime.Second >= timeToCompare.Second);
         }
     }
