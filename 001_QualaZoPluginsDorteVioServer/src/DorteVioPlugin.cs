@@ -3,8 +3,8 @@
  * the listeners and mediators depend on it. It then starts a background fill of the parking-zone
  * cache and initializes both listeners with the plugin GUID. Next it resolves the mediators, whose
  * constructors subscribe to the listeners, and pushes the current state to every display. It
- * starts the job scheduler last. Disposing the plugin unhooks the job error handler and stops the
- * scheduler.
+ * starts the job scheduler last. Disposing the plugin unhooks the job error handler, stops the
+ * scheduler and disposes the container with the services it built.
  */
 using Autofac;
 using QualaZo.Plugins.DorteVio.Common.Listeners;
@@ -99,7 +99,10 @@ namespace QualaZo.Plugins.DorteVio.Server
             {
                 JobManager.JobException -= OnJobException;
                 JobManager.Stop();
+                m_container.Dispose();
             }
+
+            base.Dispose(disposing);
         }
     }
 }
