@@ -2,7 +2,7 @@
  * Decides whether a weekly open/closed timer window contains the current local time: yesterday's
  * entry when its window runs past midnight into today, or the PanelTimerSettings entry whose
  * DayOfWeek matches today. Today's start is today at FromHours:FromMinutes, and its end is either
- * today or tomorrow at ToHours:ToMinutes.
+ * today or tomorrow at ToHours:ToMinutes. EndsNextDay tells such a window, here and for the jobs.
  */
 using System.Linq;
 using QualaZo.Plugins.DorteVio.Common.Business;
@@ -21,9 +21,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
             // Yesterday's window that runs past midnight stays active until its end today. For
             // example, Friday 22:00 to 06:00 is still active on Saturday at 02:00.
             var yesterdayTimerSettings = panelConfig.PanelTimerSettings.FirstOrDefault(settings => settings.DayOfWeek == localDateTimeNow.AddDays(-1).DayOfWeek);
-            if (yesterdayTimerSettings != null && yesterdayTimerSettings.IsActive &&
-                (yesterdayTimerSettings.ToHours < yesterdayTimerSettings.FromHours ||
-                 (yesterdayTimerSettings.ToHours == yesterdayTimerSettings.FromHours && yesterdayTimerSettings.ToMinutes < yesterdayTimerSettings.FromMinutes)) &&
+            if (yesterdayTimerSettings != null && yesterdayTimerSettings.IsActive && EndsNextDay(yesterdayTimerSettings) &&
                 new System.DateTime(localDateTimeNow.Year, localDateTimeNow.Month, localDateTimeNow.Day,
                     (int)yesterdayTimerSettings.ToHours, (int)yesterdayTimerSettings.ToMinutes, 0).IsTimeSuperiorTo(localDateTimeNow))
             {
@@ -45,10 +43,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
 
             System.DateTime endTime;
 
-            // An end before the start, by hours then minutes, is read as a window that runs past
-            // midnight. For example, 22:00 to 06:00 ends at 06:00 the next day.
-            if (todayTimerSettings.ToHours < todayTimerSettings.FromHours ||
-                (todayTimerSettings.ToHours == todayTimerSettings.FromHours && todayTimerSettings.ToMinutes < todayTimerSettings.FromMinutes))
+            if (EndsNextDay(todayTimerSettings))
             {
                 var tomorrowLocalDateTimeNow = localDateTimeNow.AddDays(1);
                 endTime = new System.DateTime(
@@ -69,6 +64,16 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
 
             // The window is active only when endTime IsTimeSuperiorTo now and startTime is not.
             return endTime.IsTimeSuperiorTo(localDateTimeNow) && !startTime.IsTimeSuperiorTo(localDateTimeNow);
+        }
+
+        /// <summary>
+        /// An end before the start, by hours then minutes, is read as a window that runs past
+        /// midnight. For example, 22:00 to 06:00 ends at 06:00 the next day.
+        /// </summary>
+        public static bool EndsNextDay(PanelTimerSettings settings)
+        {
+            return settings.ToHours < settings.FromHours ||
+                   (settings.ToHours == settings.FromHours && settings.ToMinutes < settings.FromMinutes);
         }
     }
 }

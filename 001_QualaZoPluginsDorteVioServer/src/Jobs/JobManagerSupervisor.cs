@@ -10,6 +10,7 @@ using QualaZo.Plugins.DorteVio.Common.Business;
 using QualaZo.Plugins.DorteVio.Common.Core;
 using QualaZo.Plugins.DorteVio.Common.Listeners;
 using QualaZo.Plugins.DorteVio.Server.Connectivity;
+using QualaZo.Plugins.DorteVio.Server.Helpers;
 using FluentScheduler;
 using System;
 using System.Linq;
@@ -61,8 +62,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Jobs
                 // The end is compared with the start by hours, then minutes. A Friday window from
                 // 22:00 to 06:00 ends before it starts, so its opening job runs Saturday at 06:00,
                 // and so does a window from 10:30 to 10:15 on the next day at 10:15.
-                if (panelTimerSetting.ToHours < panelTimerSetting.FromHours ||
-                    (panelTimerSetting.ToHours == panelTimerSetting.FromHours && panelTimerSetting.ToMinutes < panelTimerSetting.FromMinutes))
+                if (PanelTimerSettingsHelper.EndsNextDay(panelTimerSetting))
                 {
                     // Saturday is the last value of DayOfWeek, so adding one would go past Sunday;
                     // the wrap is set explicitly.
