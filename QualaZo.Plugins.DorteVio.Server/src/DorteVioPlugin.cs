@@ -46,7 +46,7 @@ namespace QualaZo.Plugins.DorteVio.Server
             m_engineService = m_container.Resolve<IEngineService>();
             m_engineService.Initialize(Engine);
 
-            // The task is not awaited, so the cache fill can still be running when InitPakingZones
+            // The task is not awaited, so the cache fill can still be running when InitParkingZones
             // reads zones below.
             FillUpCaches();
 
@@ -62,7 +62,7 @@ namespace QualaZo.Plugins.DorteVio.Server
             m_pluginConfigMediator = m_container.Resolve<PluginConfigMediator>();
             // This is the startup push of occupancy or closed state to every configured panel;
             // later changes arrive only through listener events.
-            m_parkingZonesMediator.InitPakingZones();
+            m_parkingZonesMediator.InitParkingZones();
 
             InitScheduler();
 

@@ -1,6 +1,6 @@
 /*
  * Keeps each LED display in step with the occupancy of its parking zone. At startup,
- * InitPakingZones walks every panel config. It sends converted zone info to open panels and a
+ * InitParkingZones walks every panel config. It sends converted zone info to open panels and a
  * closed message to closed ones. After that, OnParkingZonesUpdated reacts to zone-invalidation
  * events from the zone listener. It handles only zones that have a panel config, and it sends info
  * only while the panel counts as open. The plugin config is read from the shared config listener
@@ -49,7 +49,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Mediators
             m_parkingZonesListener.EntityUpdated += OnParkingZonesUpdated;
         }
 
-        public void InitPakingZones()
+        public void InitParkingZones()
         {
             // This assumes the config listener has been initialized and that its Entity is not
             // null.
@@ -93,7 +93,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Mediators
                     continue;
                 }
 
-                // Every panel config naming the zone is updated, as in InitPakingZones.
+                // Every panel config naming the zone is updated, as in InitParkingZones.
                 var configs = pluginConfig.PanelConfigs.Where(panelConfig => panelConfig.ParkingZoneId == zoneId).ToList();
                 if (configs.Count == 0)
                 {
