@@ -23,7 +23,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
             var yesterdayTimerSettings = panelConfig.PanelTimerSettings.FirstOrDefault(settings => settings.DayOfWeek == localDateTimeNow.AddDays(-1).DayOfWeek);
             if (yesterdayTimerSettings != null && yesterdayTimerSettings.IsActive && EndsNextDay(yesterdayTimerSettings) &&
                 new System.DateTime(localDateTimeNow.Year, localDateTimeNow.Month, localDateTimeNow.Day,
-                    (int)yesterdayTimerSettings.ToHours, (int)yesterdayTimerSettings.ToMinutes, 0).IsTimeSuperiorTo(localDateTimeNow))
+                    yesterdayTimerSettings.ToHours, yesterdayTimerSettings.ToMinutes, 0).IsTimeSuperiorTo(localDateTimeNow))
             {
                 return true;
             }
@@ -38,8 +38,8 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
                     localDateTimeNow.Year,
                     localDateTimeNow.Month,
                     localDateTimeNow.Day,
-                    (int)todayTimerSettings.FromHours,
-                    (int)todayTimerSettings.FromMinutes, 0);
+                    todayTimerSettings.FromHours,
+                    todayTimerSettings.FromMinutes, 0);
 
             System.DateTime endTime;
 
@@ -50,16 +50,16 @@ namespace QualaZo.Plugins.DorteVio.Server.Helpers
                     tomorrowLocalDateTimeNow.Year,
                     tomorrowLocalDateTimeNow.Month,
                     tomorrowLocalDateTimeNow.Day,
-                    (int)todayTimerSettings.ToHours,
-                    (int)todayTimerSettings.ToMinutes, 0);
+                    todayTimerSettings.ToHours,
+                    todayTimerSettings.ToMinutes, 0);
             }
             else
             {
                 endTime = new System.DateTime(localDateTimeNow.Year,
                     localDateTimeNow.Month,
                     localDateTimeNow.Day,
-                    (int)todayTimerSettings.ToHours,
-                    (int)todayTimerSettings.ToMinutes, 0);
+                    todayTimerSettings.ToHours,
+                    todayTimerSettings.ToMinutes, 0);
             }
 
             // The window is active only when endTime IsTimeSuperiorTo now and startTime is not.
