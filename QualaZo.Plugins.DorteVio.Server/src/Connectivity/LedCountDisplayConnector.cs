@@ -38,8 +38,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
         {
             panelConfig.MustNotBeNull();
 
-            var message = BuildMessage();
-            SendInfo(panelConfig, message);
+            SendInfo(panelConfig, BuildMessage());
             // Ends the method; the local function below is only a declaration.
             return;
 
@@ -57,8 +56,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
         {
             panelConfig.MustNotBeNull();
 
-            var message = BuildMessage();
-            SendInfo(panelConfig, message);
+            SendInfo(panelConfig, BuildMessage());
             return;
 
             byte[] BuildMessage()
@@ -76,12 +74,12 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
             parkingZoneInfo.MustNotBeNull();
             panelConfig.MustNotBeNull();
 
-            var message = BuildMessage();
-            SendInfo(panelConfig, message);
+            SendInfo(panelConfig, BuildMessage());
             return;
 
             byte[] BuildMessage()
             {
+                byte[] message;
                 var fullCompareValue = panelConfig.FullThresholdUnit == FullThresholdUnit.Percentage
                     ? parkingZoneInfo.OccupancyPercentage * 100
                     : parkingZoneInfo.OccupancyPercentage * parkingZoneInfo.Capacity;
