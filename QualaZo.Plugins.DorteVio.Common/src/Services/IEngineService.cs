@@ -25,7 +25,7 @@ namespace QualaZo.Plugins.DorteVio.Common.Services
         void Initialize(IEngine engine);
 
         Entity GetEntity(Guid id);
-        IList<Entity> GetEntities(EntityType role);
+        IList<Entity> GetEntities(EntityType type);
         IList<TEntity> GetEntities<TEntity>(EntityType type) where TEntity : Entity;
 
         ReportQuery CreateReportQuery(ReportType reportType);

@@ -58,9 +58,9 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
         {
             // XOR of every byte after SYN SYN STX. For example, "50" at address 1 gives
             // 01^06^00^00^00^35^30 = 02, so the frame is 16 16 02 01 06 00 00 00 35 30 02 03.
-            var bbc = m_message.Skip(3).Aggregate<byte, byte>(0, (current, byteValue) => (byte)(current ^ byteValue));
+            var bcc = m_message.Skip(3).Aggregate<byte, byte>(0, (current, byteValue) => (byte)(current ^ byteValue));
 
-            m_message.Add(bbc);
+            m_message.Add(bcc);
             m_message.Add(LedCountDisplayProtocol.Frame.Etx);
 
             return this;
@@ -135,9 +135,9 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
             return m_message.ToArray();
         }
 
-        private void AddEmptyBytes(int messageLength)
+        private void AddEmptyBytes(int numberOfBytes)
         {
-            for (ushort i = 0; i < messageLength; i++)
+            for (ushort i = 0; i < numberOfBytes; i++)
             {
                 m_message.Add(0);
             }
