@@ -19,7 +19,6 @@ namespace QualaZo.Plugins.DorteVio.Server.Args
         /// </param>
         public ParkingZonesArgs(IList<Guid> modifiedZonesIds)
         {
-            // Kept as given, with no null check.
             ModifiedZonesIds = modifiedZonesIds;
         }
 
