@@ -38,7 +38,7 @@ namespace QualaZo.Plugins.DorteVio.Server.Connectivity
         public ILedCountDisplayMessageBuilder StartMessage(ushort address)
         {
             // The address must fit in the single byte written below.
-            if (address > 255)
+            if (address > byte.MaxValue)
             {
                 throw new ArgumentOutOfRangeException($"Address cannot be superior to 255");
             }
