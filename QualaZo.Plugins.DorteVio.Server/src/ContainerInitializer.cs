@@ -7,7 +7,6 @@
  * plugin can resolve each concrete type.
  */
 using Autofac;
-using QualaZo.Plugins.DorteVio.Common;
 using QualaZo.Plugins.DorteVio.Common.Business;
 using QualaZo.Plugins.DorteVio.Common.Core;
 using QualaZo.Plugins.DorteVio.Common.Listeners;

@@ -9,13 +9,11 @@
 using Autofac;
 using QualaZo.Plugins.DorteVio.Common.Listeners;
 using QualaZo.Plugins.DorteVio.Common.Services;
-using QualaZo.Plugins.DorteVio.Server.Converters;
 using QualaZo.Plugins.DorteVio.Server.Jobs;
 using QualaZo.Plugins.DorteVio.Server.Mediators;
 using Genetec.Sdk;
 using Genetec.Sdk.EventsArgs;
 using Genetec.Sdk.Plugin;
-using System;
 using System.Threading.Tasks;
 using QualaZo.Plugins.DorteVio.Common.Business;
 using FluentScheduler;

@@ -8,7 +8,6 @@ using Light.GuardClauses;
 using QualaZo.Plugins.DorteVio.Common.Business;
 using QualaZo.Plugins.DorteVio.Common.Core;
 using QualaZo.Plugins.DorteVio.Server.Business;
-using QualaZo.Plugins.DorteVio.Server.Helpers;
 using System;
 using QualaZo.Plugins.DorteVio.Server.Services;
 

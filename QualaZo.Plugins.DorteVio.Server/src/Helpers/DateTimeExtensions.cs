@@ -3,7 +3,6 @@
  * a second. It reports whether timeToCompare comes after baseTime under those checks.
  */
 using System;
-using QualaZo.Plugins.DorteVio.Common.Business;
 
 namespace QualaZo.Plugins.DorteVio.Server.Helpers
 {

@@ -2,7 +2,6 @@
  * Manages job schedules, which can be refreshed on demand and released through Dispose.
  */
 using System;
-using QualaZo.Plugins.DorteVio.Common.Business;
 
 namespace QualaZo.Plugins.DorteVio.Server.Jobs
 {
